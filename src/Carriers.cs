@@ -144,7 +144,7 @@ namespace batcher
 
                 foreach (string f in SpecificFolders)
                 {
-                    res.AddRange(FileUtil.GetImageFiles(f));
+                    res.AddRange(FileUtil.GetImageFiles(f).Select(file => file.ToLower()));
                 }
 
                 foreach (string f in SpecificFilesToExclude)

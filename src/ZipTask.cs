@@ -26,14 +26,6 @@ namespace batcher
             if (zt == null) {return ;}
             zt.checkTarget("photos.zip");
 
-            // Without settings the originals are zipped as they are and the method returns here,
-            // so the completion log below only follows the resize path.
-            if (zt.Settings == null)
-            {
-                ZipUtil.ZipFiles(zt.Files, zt.Target, zt.LogCB);
-                return;
-            }
-
             bool didSucceed = true;
             string errorMessage = string.Empty;
             // A fresh folder per run, so runs never share resized files.
@@ -43,8 +35,17 @@ namespace batcher
 
             try
             {
-                ImageUtil.Resize(zt.Files, tempFolder, zt.Settings, zt.LogCB);
-                ZipUtil.ZipFiles(tempFolder, zt.Target, zt.LogCB);
+                // Without settings the originals are zipped as they are; both paths end with the
+                // completion log below.
+                if (zt.Settings == null)
+                {
+                    ZipUtil.ZipFiles(zt.Files, zt.Target, zt.LogCB);
+                }
+                else
+                {
+                    ImageUtil.Resize(zt.Files, tempFolder, zt.Settings, zt.LogCB);
+                    ZipUtil.ZipFiles(tempFolder, zt.Target, zt.LogCB);
+                }
             }
             catch (Exception ex)
             {

@@ -168,9 +168,10 @@ namespace batcher
             if (this.CurrentAlbum != null && this.CurrentAlbum.ID == album) return;
 
             TreeViewItem tvi = (this.treeLHS.Tree.Items[0] as TreeViewItem);
-            // Expanding lets the generator create the child containers that the loop looks up by
-            // index.
+            // Expanding, then a layout pass, lets the generator create the child containers that
+            // the loop looks up by index.
             tvi.IsExpanded = true;
+            tvi.UpdateLayout();
             for (int i = 0; i < tvi.Items.Count; i++)
             {
                 TreeViewItem tree =  tvi.ItemContainerGenerator.ContainerFromIndex(i) as TreeViewItem;
@@ -322,7 +323,7 @@ namespace batcher
 
             // No destination path is passed here. MakeZip decides whether a zip or a copy step is
             // attached to the email task before it is queued.
-            emailDlg.EmailTask.ResizeTask = emailDlg.MakeZip ? (ResizeTask)new ZipTask(new LogCallBack(this.LogCB), null, this.SelectedImageSet, resizeDlg.SelectedResize) : (ResizeTask)new CopyTask(new LogCallBack(this.LogCB), null, this.SelectedImageSet, resizeDlg.SelectedResize);
+            emailDlg.EmailTask.ResizeTask = emailDlg.MakeZip ? (TaskResizeInterface)new ZipTask(new LogCallBack(this.LogCB), null, this.SelectedImageSet, resizeDlg.SelectedResize) : (TaskResizeInterface)new CopyTask(new LogCallBack(this.LogCB), null, this.SelectedImageSet, resizeDlg.SelectedResize);
 
             ThreadPool.QueueUserWorkItem(new WaitCallback(EmailTask.Do), emailDlg.EmailTask);
 
@@ -376,6 +377,7 @@ namespace batcher
 
         private void Execute_ImportFiles(object sender, ExecutedRoutedEventArgs e)
         {
+            ImportAlbum();
         }
 
         /// <summary>
