@@ -232,7 +232,7 @@ namespace batcher
         {
             try
             {
-                using (FileStream fileStream = new FileStream(Util.AppFolder + "\\" + DBFileName, FileMode.OpenOrCreate))
+                using (FileStream fileStream = new FileStream(Util.AppFolder + "\\" + DBFileName, FileMode.Create))
                 {
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter b =
                         new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();

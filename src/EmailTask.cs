@@ -109,25 +109,27 @@ namespace batcher
 
             if (et == null) { return; }
 
-            string[] filenames = et.onPreEmail();
-
-            foreach (string s in filenames)
-            {
-                et._Msg.Attachments.Add(new Attachment(s));
-            }
-
-            SmtpClient mailclient = new SmtpClient();
-
-            mailclient.Host = et._Server.Host;
-            mailclient.Port = et._Server.Port;
-            mailclient.Credentials = new NetworkCredential(et._Login, et._Password);
-            mailclient.EnableSsl = et._Server.SSL;
-
-            // A send failure is reported, but cleanup and the done marker below still run.
+            // A failure to collect, attach or send is reported, but cleanup and the done marker
+            // below still run.
             try
             {
-                et.LogCB(new LogInfo("Sending email...", 85, LogInfo.LogInfoType.Global));
-                mailclient.Send(et._Msg);
+                string[] filenames = et.onPreEmail();
+
+                foreach (string s in filenames)
+                {
+                    et._Msg.Attachments.Add(new Attachment(s));
+                }
+
+                using (SmtpClient mailclient = new SmtpClient())
+                {
+                    mailclient.Host = et._Server.Host;
+                    mailclient.Port = et._Server.Port;
+                    mailclient.Credentials = new NetworkCredential(et._Login, et._Password);
+                    mailclient.EnableSsl = et._Server.SSL;
+
+                    et.LogCB(new LogInfo("Sending email...", 85, LogInfo.LogInfoType.Global));
+                    mailclient.Send(et._Msg);
+                }
             }
             catch (Exception ex)
             {

@@ -21,6 +21,9 @@ namespace batcher {
 		 if( _thumbLoadQueue.Count > 0 ) {
 			 ThumbnailNode.LoadThreadInfo info;
 			 lock( _thumbLoadQueueLock ) {
+				 // Checked again under the lock: a cancel may have emptied the queue since.
+				 if( _thumbLoadQueue.Count == 0 )
+					 return;
 				 info = _thumbLoadQueue[0];
 				 _thumbLoadQueue.RemoveAt( 0 );
 				 System.Threading.ThreadPool.QueueUserWorkItem( new System.Threading.WaitCallback( ThumbnailNode.LoadThread ), info );

@@ -134,10 +134,15 @@ namespace batcher
                 {
                     CopyBitmap(thumb, lti.Thumb);
 
-                    lock (_imageCache)
+                    // Posted behind the pixel write at the same priority, so the bitmap is cached
+                    // only once it holds the photo.
+                    lti.Thumb.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.ThreadStart(() =>
                     {
-                        _imageCache[lti.FileName] = lti.Thumb;
-                    }
+                        lock (_imageCache)
+                        {
+                            _imageCache[lti.FileName] = lti.Thumb;
+                        }
+                    }));
                 }
             }
             catch (Exception e)
@@ -247,10 +252,13 @@ namespace batcher
                 {
                     if (!string.IsNullOrEmpty(_imageURL))
                     {
-                        if (_imageCache.ContainsKey(_imageURL))
-                            _image = new WriteableBitmap(_imageCache[_imageURL] as BitmapSource);
-                        else
-                            ThreadQueue.Add(new LoadThreadInfo(_image, _imageURL, ID));
+                        lock (_imageCache)
+                        {
+                            if (_imageCache.ContainsKey(_imageURL))
+                                _image = new WriteableBitmap(_imageCache[_imageURL] as BitmapSource);
+                            else
+                                ThreadQueue.Add(new LoadThreadInfo(_image, _imageURL, ID));
+                        }
                     }
                     // Set even when nothing is queued, so a node requests loading at most once and
                     // a failed load is never retried.

@@ -8,6 +8,7 @@ using ICSharpCode.SharpZipLib;
 using System.Net;
 using System.Windows.Threading;
 using System.Net.Mail;
+using System.Configuration;
 
 
 namespace batcher
@@ -147,7 +148,8 @@ namespace batcher
         public static string MailServer = "smtp.gmail.com";
         public static int MailPort = 587;
         public static string BugLogin = "bugs@support.example";
-        public static string BugPass = "<BUG_REPORT_PASSWORD>";
+        // The mail account's password is not built in: it is read from BugPass in the program's .config file.
+        public static string BugPass = ConfigurationManager.AppSettings["BugPass"];
         public static string BugSubject = "Bug Report";
 
         public static void OnError(Exception exc)
@@ -223,6 +225,11 @@ namespace batcher
             catch (Exception)
             {
                 return false;
+            }
+            finally
+            {
+                mailMsg.Dispose();
+                client.Dispose();
             }
 
             return true;

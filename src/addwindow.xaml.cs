@@ -60,8 +60,8 @@ namespace batcher
 
         private void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            // The window stays open until a new album name is entered.
-            if (txtAlbumName.Text == string.Empty) { return; }
+            // The window stays open until a new album name is entered or an existing album is chosen.
+            if (txtAlbumName.Text == string.Empty && SelectedAlbum == null) { return; }
             Close();
         }
     }

@@ -65,8 +65,7 @@ namespace batcher
                 {
                     lblAuthResult.Content = ex2.ToString();
                     Util.OnError(ex2);
-                    // DialogResult is true on failure too, so it alone does not show success.
-                    DialogResult = true;
+                    // The dialog stays open, so the user can grant access and press Continue again.
                 }
             }
         }

@@ -23,7 +23,8 @@ namespace batcher
 		}
 
 		/// <summary>
-		/// Null means no resize. Presets give widths 256, 512 or 1024 with -1 as the second value.
+		/// Null means no resize. Presets give widths 256, 512 or 1024 with -1 as the second value; a
+		/// custom width that is empty or not a number gives Auto.
 		/// </summary>
 		public ResizeInfo SelectedResize
 		{
@@ -35,7 +36,7 @@ namespace batcher
 				if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Small")) return new ResizeInfo(256, -1);
 				else if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Normal")) return new ResizeInfo(512, -1);
 				else if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Big")) return new ResizeInfo(1024, -1);
-				else return new ResizeInfo(Convert.ToInt32(txtWidth.Text), -1);
+				else return new ResizeInfo(int.TryParse(txtWidth.Text, out int width) ? width : ResizeInfo.Auto, -1);
 			}
 		}
 

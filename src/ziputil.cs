@@ -15,32 +15,33 @@ namespace batcher
 
         public static void ZipFiles(string[] zipfiles, string target, LogCallBack lb)
         {
-            ZipOutputStream s = new ZipOutputStream(File.Create(target));
-
-            s.SetLevel(9); // 0 - store only to 9 - means best compression			
-
-            lb(new LogInfo("Starting Zip"));
-            for (int i = 0; i < zipfiles.Length; i++)
+            using (ZipOutputStream s = new ZipOutputStream(File.Create(target)))
             {
-                string filename = zipfiles[i];
-                string onlyFileName = Path.GetFileName(filename);
-                // Reported before each file is added. With 3 files this gives 0, 33, 67, then 98
-                // at finalizing.
-                lb(new LogInfo("Adding to zip: " + onlyFileName, Convert.ToInt32(((double)i / zipfiles.Length) * 100), LogInfo.LogInfoType.Global));
-                // Entries are flat, keeping only the file name without its folder.
-                ZipEntry entry = new ZipEntry(onlyFileName);
-                s.PutNextEntry(entry);
+                s.SetLevel(9); // 0 - store only to 9 - means best compression			
 
-                FileStream fs = File.OpenRead(filename);
-                // Each file is read whole into one buffer the size of the file.
-                byte[] buffer = new byte[fs.Length];
-                fs.Read(buffer, 0, buffer.Length);
-                s.Write(buffer, 0, buffer.Length);
-                fs.Close();
+                lb(new LogInfo("Starting Zip"));
+                for (int i = 0; i < zipfiles.Length; i++)
+                {
+                    string filename = zipfiles[i];
+                    string onlyFileName = Path.GetFileName(filename);
+                    // Reported before each file is added. With 3 files this gives 0, 33, 67, then 98
+                    // at finalizing.
+                    lb(new LogInfo("Adding to zip: " + onlyFileName, Convert.ToInt32(((double)i / zipfiles.Length) * 100), LogInfo.LogInfoType.Global));
+                    // Entries are flat, keeping only the file name without its folder.
+                    ZipEntry entry = new ZipEntry(onlyFileName);
+                    s.PutNextEntry(entry);
+
+                    using (FileStream fs = File.OpenRead(filename))
+                    {
+                        // Each file is read whole into one buffer the size of the file.
+                        byte[] buffer = new byte[fs.Length];
+                        fs.Read(buffer, 0, buffer.Length);
+                        s.Write(buffer, 0, buffer.Length);
+                    }
+                }
+                lb(new LogInfo("Finalizing zip file.", 98, LogInfo.LogInfoType.Global));
+                s.Finish();
             }
-            lb(new LogInfo("Finalizing zip file.", 98, LogInfo.LogInfoType.Global));
-            s.Finish();
-            s.Close();
         }
     }
 }
