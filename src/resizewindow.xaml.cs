@@ -23,7 +23,7 @@ namespace batcher
 		}
 
 		/// <summary>
-		/// Null means no resize. Presets give widths 256, 512 or 1024 with -1 as the second value; a
+		/// Null means no resize. Presets give the Small, Medium or Large width with an Auto height; a
 		/// custom width that is empty or not a number gives Auto.
 		/// </summary>
 		public ResizeInfo SelectedResize
@@ -33,10 +33,10 @@ namespace batcher
 				// IsChecked is bool?, so only an explicit true counts as "no".
 				if (btnRadioNoResize.IsChecked == true && btnRadioNoResize.IsChecked.HasValue) return null;
 
-				if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Small")) return new ResizeInfo(256, -1);
-				else if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Normal")) return new ResizeInfo(512, -1);
-				else if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Big")) return new ResizeInfo(1024, -1);
-				else return new ResizeInfo(int.TryParse(txtWidth.Text, out int width) ? width : ResizeInfo.Auto, -1);
+				if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Small")) return new ResizeInfo(ResizeInfo.Small, ResizeInfo.Auto);
+				else if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Normal")) return new ResizeInfo(ResizeInfo.Medium, ResizeInfo.Auto);
+				else if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Big")) return new ResizeInfo(ResizeInfo.Large, ResizeInfo.Auto);
+				else return new ResizeInfo(int.TryParse(txtWidth.Text, out int width) ? width : ResizeInfo.Auto, ResizeInfo.Auto);
 			}
 		}
 
