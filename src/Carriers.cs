@@ -152,7 +152,7 @@ namespace batcher
                     res.Remove(f);
                 }
 
-                return res.Select(f => f).Distinct().ToArray();
+                return res.Distinct().ToArray();
             }
         }
 

@@ -48,8 +48,7 @@ namespace batcher
                         rt.LogCB(new LogInfo("Resizing & Copying: " + System.IO.Path.GetFileName(inputFilename), progression, LogInfo.LogInfoType.Global));
                         // A null result from Resize means that file failed. It is logged and the
                         // loop goes on with the next file.
-                        bool ret = ImageUtil.Resize(inputFilename, outputFilename, rt.Settings) == null ? false : true;
-                        if (ret == false) { rt.LogCB(new LogInfo("Resized failed..")); }
+                        if (ImageUtil.Resize(inputFilename, outputFilename, rt.Settings) == null) { rt.LogCB(new LogInfo("Resized failed..")); }
                     }
                     else
                     {

@@ -18,7 +18,6 @@ namespace batcher {
 
 	 void initState() {
 		 txtAlbumName.Focus();
-		 batcherWindow mainWindow = Application.Current.MainWindow as batcherWindow;
 		 this.KeyDown += new KeyEventHandler( createAlbum_KeyDown );
 	 }
 
@@ -58,7 +57,6 @@ namespace batcher {
 			 if( files == null )
 				 return null;
 
-			 string rootFolder = ( files[0] ).Substring( 0, ( files[0] ).LastIndexOf( @"\" ) );
 			 Album newAlbum = new Album( albumName );
 			 foreach( string file in files ) {
 				 newAlbum.Add( file );
@@ -74,7 +72,6 @@ namespace batcher {
 		 if( dir == null )
 			 return null;
 
-		 int numFiles = FileUtil.GetImageFiles( dir ).Length;
 		 Album newAlbum = new Album( albumName );
 		 newAlbum.AddFolder( dir );
 		 // A rejected add yields null, so the dialog closes with false.

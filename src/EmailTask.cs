@@ -72,12 +72,7 @@ namespace batcher
 
             else
             {
-                List<string> files = new List<string>();
-                foreach (string f in Directory.GetFiles(_resizeTask.Target))
-                {
-                    files.Add(f);
-                }
-                return files.ToArray();
+                return Directory.GetFiles(_resizeTask.Target);
             }
         }
 

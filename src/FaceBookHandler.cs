@@ -82,7 +82,7 @@ namespace batcher
             {
                 // When the album list cannot be deserialized, the user is told and the list stays
                 // empty, so Login still succeeds and uploading can go on.
-                if ( ex.Message.ToString().Contains("not deserialize"))
+                if ( ex.Message.Contains("not deserialize"))
                 {
                     MessageBox.Show(TextUtil.Str("FacebookAlbumError"));
                     return;

@@ -46,7 +46,7 @@ namespace batcher {
 				string img = Path.GetFileName( curr );
 				// Progress counts files already sent: 4 files report 0, 25, 50 and 75; 100 comes
 				// only with the done marker.
-				int progress = Convert.ToInt32( ( 100.0 * i ) / (double) uploadFiles.Length );
+				int progress = Convert.ToInt32( ( 100.0 * i ) / uploadFiles.Length );
 
 				rt.LogCB( new LogInfo( "Uploading: " + img, progress, LogInfo.LogInfoType.Global ) );
 				// A failing file is noted with its name and the rest still upload.

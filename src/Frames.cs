@@ -30,7 +30,6 @@ namespace batcher
 
         void initState()
         {
-            batcherWindow bw = Application.Current.MainWindow as batcherWindow;
         }
     }
 }

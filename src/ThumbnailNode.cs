@@ -199,7 +199,7 @@ namespace batcher
 
                 try
                 {
-                    trgt.WritePixels(new Int32Rect(0, 0, (int)trgt.PixelWidth, (int)trgt.PixelHeight), ResetThumbnail, trgt.BackBufferStride, 0);  //have to over-write thr array each time or gave strange artifacts
+                    trgt.WritePixels(new Int32Rect(0, 0, trgt.PixelWidth, trgt.PixelHeight), ResetThumbnail, trgt.BackBufferStride, 0);  //have to over-write thr array each time or gave strange artifacts
                     // The bytes are written as-is, so the source pixel format must match the
                     // target's for correct colours.
                     trgt.WritePixels(new Int32Rect(xPos, yPos, width, height), sourceBuffer, srcStride, 0);

@@ -45,8 +45,6 @@ namespace batcher
 
         private void initState()
         {
-            batcherWindow wnd = Application.Current.MainWindow as batcherWindow;
-
         }
 
     }

@@ -323,7 +323,7 @@ namespace batcher
 
             // No destination path is passed here. MakeZip decides whether a zip or a copy step is
             // attached to the email task before it is queued.
-            emailDlg.EmailTask.ResizeTask = emailDlg.MakeZip ? (TaskResizeInterface)new ZipTask(new LogCallBack(this.LogCB), null, this.SelectedImageSet, resizeDlg.SelectedResize) : (TaskResizeInterface)new CopyTask(new LogCallBack(this.LogCB), null, this.SelectedImageSet, resizeDlg.SelectedResize);
+            emailDlg.EmailTask.ResizeTask = emailDlg.MakeZip ? (TaskResizeInterface)new ZipTask(new LogCallBack(this.LogCB), null, this.SelectedImageSet, resizeDlg.SelectedResize) : new CopyTask(new LogCallBack(this.LogCB), null, this.SelectedImageSet, resizeDlg.SelectedResize);
 
             ThreadPool.QueueUserWorkItem(new WaitCallback(EmailTask.Do), emailDlg.EmailTask);
 

@@ -40,8 +40,6 @@ namespace batcher
                 btn.Checked += new RoutedEventHandler(btnEmailOption_Checked);
 
             this.lblWarning.Visibility = Visibility.Collapsed;
-
-            batcherWindow btchr = Application.Current.MainWindow as batcherWindow;
         }
 
         /// <summary>

@@ -74,7 +74,7 @@ namespace batcher
 						serverInfo.Host = txtSmtpServer.Text;
 						// Non-numeric port text throws here, before any task is queued.
 						serverInfo.Port = Convert.ToInt32(txtSmtpPort.Text);
-						serverInfo.SSL = (chkSSL.IsChecked == true) ? true : false;
+						serverInfo.SSL = chkSSL.IsChecked == true;
 					}
 					break;
 			}

@@ -73,7 +73,7 @@ namespace batcher
             }
             catch (Exception ex)
             {
-                if (ex.Message.ToString().Contains("not deserialize"))
+                if (ex.Message.Contains("not deserialize"))
                 {
                     MessageBox.Show(TextUtil.Str("FacebookAlbumError"));
                     return;

@@ -40,8 +40,6 @@ namespace batcher
         {
             // Height 0 hides the custom size fields until Custom is picked.
             gridCustomUI.Height = 0;
-
-            batcherWindow wnd = Application.Current.MainWindow as batcherWindow;
         }
 
         protected void btnCancel_Click(object sender, EventArgs e)

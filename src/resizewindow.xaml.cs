@@ -31,7 +31,7 @@ namespace batcher
 			get 
 			{
 				// IsChecked is bool?, so only an explicit true counts as "no".
-				if (btnRadioNoResize.IsChecked == true && btnRadioNoResize.IsChecked.HasValue) return null;
+				if (btnRadioNoResize.IsChecked == true) return null;
 
 				if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Small")) return new ResizeInfo(ResizeInfo.Small, ResizeInfo.Auto);
 				else if (UIUtil.SelectedText(ddlResizeSize) == TextUtil.Str("Normal")) return new ResizeInfo(ResizeInfo.Medium, ResizeInfo.Auto);

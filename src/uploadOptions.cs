@@ -25,7 +25,6 @@ namespace batcher
 
         void initState()
         {
-            batcherWindow bw = Application.Current.MainWindow as batcherWindow;
         }
 
         private void btnFacebook_Click(object sender, RoutedEventArgs e)
