@@ -363,13 +363,13 @@ namespace batcher
         /// </summary>
         private static bool Load()
         {
-            string a = Util.AppFolder + "\\" + DBFileName;
-            if (!File.Exists(a))
+            string dbPath = Util.AppFolder + "\\" + DBFileName;
+            if (!File.Exists(dbPath))
                 return false;
 
             try
             {
-                using (FileStream fileStream = new FileStream(a, FileMode.Open))
+                using (FileStream fileStream = new FileStream(dbPath, FileMode.Open))
                 {
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf =
                         new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
@@ -484,19 +484,19 @@ namespace batcher
         /// <summary>
         /// Names compare exactly, so paths that differ only in case count as different folders.
         /// </summary>
-        static public bool AddFolder(Folder t)
+        static public bool AddFolder(Folder folder)
         {
-            Folder found = Folders.Where(f => f.Name == t.Name).FirstOrDefault();
+            Folder found = Folders.Where(f => f.Name == folder.Name).FirstOrDefault();
             if (found != null)
                 return false;
 
-            _file.Folders.Add(t);
+            _file.Folders.Add(folder);
             return true;
         }
 
-        static public void RemoveFolder(Folder t)
+        static public void RemoveFolder(Folder folder)
         {
-            _file.Folders.Remove(t);
+            _file.Folders.Remove(folder);
         }
     }
 }

@@ -32,16 +32,16 @@ namespace batcher
                   return f.TrimEnd("|".ToCharArray());
             }
 
-            string e1 = " (";
-            string e2 = string.Empty;
+            string extensionList = " (";
+            string patterns = string.Empty;
 
             foreach (string e in exts)
             {
-                e1 += e + ",";
-                e2 += "*" + e + ";";
+                extensionList += e + ",";
+                patterns += "*" + e + ";";
             }
 
-            return desc + e1.TrimEnd(",".ToCharArray()) + ")|" + e2 + "|";
+            return desc + extensionList.TrimEnd(",".ToCharArray()) + ")|" + patterns + "|";
 
         }
 

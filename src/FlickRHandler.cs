@@ -101,12 +101,12 @@ namespace batcher
         /// The list is cleared first, so a failed fetch leaves it empty. The exception then goes to
         /// Authorize, which reports it.
         /// </summary>
-        private void RetrieveAlbums(Flickr obj)
+        private void RetrieveAlbums(Flickr f)
         {
             try
             {
                 _albums.Clear();
-                Photosets sets = obj.PhotosetsGetList();
+                Photosets sets = f.PhotosetsGetList();
 
                 foreach (Photoset set in sets.PhotosetCollection)
                 {

@@ -82,9 +82,9 @@ namespace batcher
                 if (_cache.ContainsKey(key))
                     return _cache[key];
 
-                ThumbnailNode srn = new ThumbnailNode(imageURL, id);
-                _cache[key] = srn;
-                return srn;
+                ThumbnailNode node = new ThumbnailNode(imageURL, id);
+                _cache[key] = node;
+                return node;
             }
             catch (Exception e)
             {

@@ -96,26 +96,26 @@ namespace batcher
             InfoType = LogInfoType.Current;
         }
 
-        public LogInfo(string msg, int n, LogInfoType it)
+        public LogInfo(string msg, int progress, LogInfoType it)
         {
             Message = msg;
-            Progress = n;
+            Progress = progress;
             InfoType = it;
         }
 
-        public LogInfo(string msg, int n, LogInfoType it, bool bDone)
+        public LogInfo(string msg, int progress, LogInfoType it, bool bDone)
         {
             Message = msg;
-            Progress = n;
+            Progress = progress;
             InfoType = it;
             TaskComplete = bDone;
         }
 
-        public LogInfo(string msg, int n, LogInfoType it, bool bDone, string taskCompleteMsg, bool bSuccess)
+        public LogInfo(string msg, int progress, LogInfoType it, bool bDone, string taskCompleteMsg, bool bSuccess)
         {
             TaskSuccess = bSuccess;
             Message = msg;
-            Progress = n;
+            Progress = progress;
             InfoType = it;
             TaskComplete = bDone;
             TaskCompleteMessage = taskCompleteMsg;

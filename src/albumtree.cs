@@ -9,7 +9,7 @@ namespace batcher
     /// </summary>
     public partial class albumTree : UserControl
     {
-        static private Rect _tst = new Rect(16, 0, 0, 0);
+        static private Rect _popupPlacement = new Rect(16, 0, 0, 0);
 
         public static string ItemStyle {
             get {
@@ -39,7 +39,7 @@ namespace batcher
         private void contextMenuBtn_MouseUp(object sender, MouseButtonEventArgs e)
         {
             // A new popup is built on each release; sender is the arrow Border.
-            PhotoBatcherFrameImp.ShowPopup(new albumPopup(), sender, _tst);
+            PhotoBatcherFrameImp.ShowPopup(new albumPopup(), sender, _popupPlacement);
         }
     }
 }

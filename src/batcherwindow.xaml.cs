@@ -161,11 +161,11 @@ namespace batcher
         }
 
         /////////////////////////////// Albums /////////////////////////////////////
-        public void selectAlbum(Guid album)
+        public void selectAlbum(Guid albumID)
         {
             // Selecting the album that is already current does nothing, so selection-change work
             // is not repeated.
-            if (this.CurrentAlbum != null && this.CurrentAlbum.ID == album) return;
+            if (this.CurrentAlbum != null && this.CurrentAlbum.ID == albumID) return;
 
             TreeViewItem tvi = (this.treeLHS.Tree.Items[0] as TreeViewItem);
             // Expanding, then a layout pass, lets the generator create the child containers that
@@ -174,9 +174,9 @@ namespace batcher
             tvi.UpdateLayout();
             for (int i = 0; i < tvi.Items.Count; i++)
             {
-                TreeViewItem tree =  tvi.ItemContainerGenerator.ContainerFromIndex(i) as TreeViewItem;
+                TreeViewItem item = tvi.ItemContainerGenerator.ContainerFromIndex(i) as TreeViewItem;
                 // Only the matching album ends up selected, which raises SelectedItemChanged.
-                tree.IsSelected = (tree.DataContext as Album).ID == album;
+                item.IsSelected = (item.DataContext as Album).ID == albumID;
             }
         }
 
@@ -413,9 +413,9 @@ namespace batcher
                 var selectedImages = this.photoList.SelectedImageFiles;
                 if (selectedImages.Length > 0)
                 {
-                    foreach (var album in selectedImages)
+                    foreach (var image in selectedImages)
                     {
-                        CurrentAlbum.Remove(album);
+                        CurrentAlbum.Remove(image);
                     }
                     this.photoList.DataBind();
                 }
